@@ -71,7 +71,7 @@ namespace ContFileReadTest.Tests
             WriteInLogs("notes.txt", "txt\n");
             Start();
             Assert.True(tool.WaitForExit(10000));
-            tool.WaitForExit();
+            tool.WaitForExit(); // lets the output reader finish
             Assert.Equal(0, tool.ExitCode);
             Assert.Empty(lines);
         }
