@@ -12,10 +12,11 @@ namespace ContFileReadTest
             string file = "";
             if (args.Length < 1)
             {    
-                // "Logs" resolves against the working directory, not the executable's folder.
+                // "Logs" resolves against the working directory, not the executable's folder; a
+                // missing folder counts as one with no log files.
                 DirectoryInfo d = new DirectoryInfo("Logs");
                 FileInfo newestFile = null;
-                foreach (var f in d.GetFiles("*.log"))
+                foreach (var f in d.Exists ? d.GetFiles("*.log") : new FileInfo[0])
                 {
                     // Keeps the latest write time seen, so on a tie the file listed first stays.
                     if (newestFile == null || newestFile.LastWriteTime < f.LastWriteTime)

@@ -65,10 +65,13 @@ namespace ContFileReadTest.Tests
             WaitFor("new");
         }
 
-        [Fact]
-        public void ExitsWithoutLogs()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ExitsWithoutLogs(bool logsFolder)
         {
-            WriteInLogs("notes.txt", "txt\n");
+            if (logsFolder)
+                WriteInLogs("notes.txt", "txt\n");
             Start();
             Assert.True(tool.WaitForExit(10000));
             tool.WaitForExit(); // lets the output reader finish
