@@ -32,8 +32,7 @@ namespace ContFileReadTest
                 using(StreamReader sr = new StreamReader(fs))
                 {
                     sr.BaseStream.Seek(LastSize, SeekOrigin.Begin);
-                    string data = sr.ReadToEnd();
-                    Console.Write(data);
+                    Console.Write(sr.ReadToEnd());
                     // Uses the stream position, not the earlier length, so bytes appended after
                     // the size check are not printed twice.
                     LastSize = fs.Position;
